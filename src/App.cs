@@ -50,7 +50,7 @@ namespace SqlMyTunesiTunes
     /// The title comes from the control's Text and the body from its Tag. Tag must be set, or
     /// ToString throws. The tooltip stays up for 30 seconds.
     /// </summary>
-    internal static void SetToolTip(Control control, bool balloon)
+    internal static void SetToolTip(Control control, bool balloon = true)
     {
       ToolTip tooltip = new ToolTip();
       tooltip.IsBalloon = balloon;

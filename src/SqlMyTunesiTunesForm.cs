@@ -427,7 +427,7 @@ namespace SqlMyTunesiTunes
         {
             // While a run is active, the close is cancelled and turned into a request the
             // synchronizer sees through Running. The Finished progress event later calls Close.
-            if (this._synchronizer.Running != StatusEnum.NotRunning)
+            if (this._synchronizer.Running != StatusEnum.Idle)
             {
                 if (e.CloseReason == CloseReason.WindowsShutDown)
                 {
@@ -475,7 +475,7 @@ namespace SqlMyTunesiTunes
             StatusEnum status = this._synchronizer.Running;
             switch (status)
             {
-                case StatusEnum.NotRunning:
+                case StatusEnum.Idle:
                 {
                     this.EnableControls(false);
                     List<iTunesSource> sources = new List<iTunesSource>();
@@ -1101,7 +1101,7 @@ namespace SqlMyTunesiTunes
                 return;
             }
 
-            if (this._synchronizer.Running != StatusEnum.NotRunning)
+            if (this._synchronizer.Running != StatusEnum.Idle)
             {
                 this.SetConfigurationState();
                 this.InitializeActions(true);

@@ -31,6 +31,25 @@ namespace SqlMyTunesiTunes
         }
 
         /// <summary>
+        /// Connects to iTunes the first time it is called and keeps that connection in the iTunes
+        /// field, which Dispose and the quit handlers release. iTunesVersion is read from it. The
+        /// iTunes window is minimized on every call that asks for it.
+        /// </summary>
+        public iTunesApp GetiTunes(bool minimize)
+        {
+            if (iTunes == null)
+            {
+                iTunes = new iTunesAppClass();
+                iTunes.OnDatabaseChangedEvent += iTunes_OnDatabaseChangedEvent;
+                iTunes.OnQuittingEvent += iTunes_OnQuittingEvent;
+                iTunes.OnAboutToPromptUserToQuitEvent += iTunes_OnAboutToPromptUserToQuitEvent;
+                iTunesVersion = new Version(iTunes.Version);
+            }
+            if (minimize) iTunes.BrowserWindow.Minimized = true;
+            return iTunes;
+        }
+
+        /// <summary>
         /// Starts one background run. A second call while a run is not Idle is ignored. A null
         /// execItems means a full scheduled run with export, device sync and podcast options. A
         /// non-null list runs only those items in the second pass.
@@ -57,7 +76,7 @@ namespace SqlMyTunesiTunes
         {
             if (iTunes != null)
             {
-                Marshal.ReleaseComObject(iTunes);
+                if (Marshal.IsComObject(iTunes)) Marshal.ReleaseComObject(iTunes);
                 iTunes = null;
             }
             GC.Collect();
@@ -199,7 +218,7 @@ namespace SqlMyTunesiTunes
             StatusEnum rObj = Running;
             if (rObj == StatusEnum.Running)
             {
-                rObj = (success ? StatusEnum.SuccessfulRun : StatusEnum.ErrorRun);
+                rObj = (success ? StatusEnum.FinishingSuccessful : StatusEnum.FinishingNotSuccessful);
                 Running = rObj;
             }
             Running = StatusEnum.Idle;
