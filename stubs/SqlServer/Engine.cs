@@ -256,7 +256,7 @@ namespace SqlServer
         private object Scalar(string sql, Dictionary<string, object> parameters)
         {
             try { using (SqliteCommand c = Command(sql, parameters)) return c.ExecuteScalar(); }
-            catch (SqliteException e) { throw new SqlError(50000, e.Message + " [" + sql + "]"); }
+            catch (SqliteException e) { throw new SqlError(50000, e.Message); }
         }
 
         /// <summary>
@@ -442,7 +442,18 @@ namespace SqlServer
 
             public override void Visit(ConvertCall node)
             {
-                Add(node, "CAST(" + Translate(node.Parameter, _scope) + " AS " + Translate(node.DataType, _scope) + ")");
+                Add(node, Cast(node.Parameter, node.DataType));
+            }
+
+            public override void Visit(CastCall node)
+            {
+                if (TypeOf(node.DataType) == ColType.DateTime) Add(node, Cast(node.Parameter, node.DataType));
+            }
+
+            /// <summary>Dates stay text, as SQLite would read a date's leading year as a number.</summary>
+            private string Cast(ScalarExpression value, DataTypeReference type)
+            {
+                return "CAST(" + Translate(value, _scope) + " AS " + (TypeOf(type) == ColType.DateTime ? "TEXT" : Translate(type, _scope)) + ")";
             }
 
             public override void Visit(FunctionCall node)
