@@ -30,6 +30,8 @@ namespace SqlServer
             try
             {
                 byte type, status;
+                // A pooled connection's first request carries the reset flag (0x08 in status);
+                // no session state outlives a request here, so there is nothing to reset.
                 while (ReadMessage(out type, out status, out byte[] message))
                 {
                     switch (type)
