@@ -79,11 +79,24 @@ namespace SqlMyTunesiTunes.Tests
         public void UpdatesToSource_SetsFieldsDeletesTracksAndLogs()
         {
             Harness h = new Harness(_sql, "updates");
+            string folder = Path.Combine(Path.GetTempPath(), "smt-files-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string oldPath = Path.Combine(folder, "three.m4a"), newPath = Path.Combine(folder, "3 - Three.m4a"), cover = Path.Combine(folder, "cover.jpg");
+            File.WriteAllText(oldPath, "audio");
+            File.WriteAllText(cover, "image");
+            ((IITFileOrCDTrack)Harness.Track(unchecked((long)0xA000000000000003))).Location = oldPath;
             _sql.Query("updates", "CREATE PROCEDURE FixTracks @sourceName NVARCHAR(255) AS\r\n" +
                 "SELECT N'A0000000F0000001' AS FileID, N'Renamed' AS [Album], 1999 AS [Year], CAST(N'2010-03-01 21:15:00' AS DATETIME) AS [Played Date]\r\n" +
-                "SELECT N'A000000000000002' AS FileID, CAST(1 AS BIT) AS [Delete]");
+                "SELECT N'A000000000000002' AS FileID, CAST(1 AS BIT) AS [Delete]\r\n" +
+                "SELECT N'A000000000000003' AS FileID, N'" + newPath + "' AS [Location], N'" + cover + "' AS [Artwork]");
 
             h.Run(new List<ActionItem> { Harness.Action(ActionTypeEnum.UpdatesToSource, "FixTracks") });
+
+            IITFileOrCDTrack three = (IITFileOrCDTrack)Harness.Track(unchecked((long)0xA000000000000003));
+            Assert.Equal(newPath, three.Location);
+            Assert.True(File.Exists(newPath) && !File.Exists(oldPath));
+            Assert.Equal(1, three.Artwork.Count);
+            Directory.Delete(folder, true);
 
             IITFileOrCDTrack one = (IITFileOrCDTrack)Harness.Track(unchecked((long)0xA0000000F0000001));
             Assert.Equal("Renamed", one.Album);
@@ -95,7 +108,7 @@ namespace SqlMyTunesiTunes.Tests
             Assert.Equal("Renamed", log.SelectSingleNode("//UpdatedFile[@FieldName='Album']").InnerText);
             Assert.Equal("/music/one.mp3", log.SelectSingleNode("//UpdatedFile[@FieldName='Year']/@Filename").Value);
             Assert.NotNull(log.SelectSingleNode("//DeletedFile[@Artist='Bob'][@Name='Two']"));
-            Assert.Equal("3", log.SelectSingleNode("/SqlMyTunesiTunes/Result/@Updated").Value);
+            Assert.Equal("5", log.SelectSingleNode("/SqlMyTunesiTunes/Result/@Updated").Value);
         }
 
         [Fact]
