@@ -32,7 +32,7 @@ namespace iTunesLib
         }
 
         public string Version { get { return _library.Version; } }
-        public IITSourceCollection Sources { get { return new Collection<IITSource>(new List<IITSource>(_library.Sources)); } }
+        public IITSourceCollection Sources { get { return new SourceCollection(_library.Sources); } }
         public IITBrowserWindow BrowserWindow { get { return _library.Window; } }
 
         public void GetITObjectPersistentIDs(ref object iObject, out int highID, out int lowID)
@@ -162,20 +162,30 @@ namespace iTunesLib
     }
 
     /// <summary>A 1-based, enumerable collection over a snapshot of a list.</summary>
-    internal class Collection<T> : IITSourceCollection, IITArtworkCollection
+    internal class Collection<T> : IEnumerable
     {
-        protected readonly IList<T> Items;
-        public Collection(IList<T> items) { Items = items; }
-        public int Count { get { return Items.Count; } }
+        protected readonly T[] Items;
+        public Collection(IEnumerable<T> items) { Items = new List<T>(items).ToArray(); }
+        public int Count { get { return Items.Length; } }
         public T this[int index] { get { return Items[index - 1]; } }
-        IITSource IITSourceCollection.this[int index] { get { return (IITSource)this[index]; } }
-        IITArtwork IITArtworkCollection.this[int index] { get { return (IITArtwork)this[index]; } }
-        public IEnumerator GetEnumerator() { return ((IEnumerable)Items).GetEnumerator(); }
+        public IEnumerator GetEnumerator() { return Items.GetEnumerator(); }
+    }
+
+    internal class SourceCollection : Collection<Source>, IITSourceCollection
+    {
+        public SourceCollection(IEnumerable<Source> items) : base(items) { }
+        IITSource IITSourceCollection.this[int index] { get { return this[index]; } }
+    }
+
+    internal class ArtworkCollection : Collection<Artwork>, IITArtworkCollection
+    {
+        public ArtworkCollection(IEnumerable<Artwork> items) : base(items) { }
+        IITArtwork IITArtworkCollection.this[int index] { get { return this[index]; } }
     }
 
     internal class PlaylistCollection : Collection<Playlist>, IITPlaylistCollection
     {
-        public PlaylistCollection(List<Playlist> items) : base(items.ToArray()) { }
+        public PlaylistCollection(IEnumerable<Playlist> items) : base(items) { }
         IITPlaylist IITPlaylistCollection.this[int index] { get { return this[index]; } }
         public IITPlaylist get_ItemByPersistentID(int highID, int lowID)
         {
@@ -375,7 +385,7 @@ namespace iTunesLib
         public string Name { get { return Get<string>("Name"); } set { Set("Name", value); } }
         public string Artist { get { return Get<string>("Artist"); } set { Set("Artist", value); } }
         public string Album { get { return Get<string>("Album"); } set { Set("Album", value); } }
-        public IITArtworkCollection Artwork { get { return new Collection<Artwork>(Data.Artwork.ToArray()); } }
+        public IITArtworkCollection Artwork { get { return new ArtworkCollection(Data.Artwork); } }
         public int BitRate { get { return Get<int>("BitRate"); } }
         public int BPM { get { return Get<int>("BPM"); } set { Set("BPM", value); } }
         public string Comment { get { return Get<string>("Comment"); } set { Set("Comment", value); } }
