@@ -84,7 +84,7 @@ namespace SqlServer
             foreach (ProcedureParameter parameter in procedure.Parameters)
             {
                 Variable v = new Variable { Type = TypeOf(parameter.DataType) };
-                if (parameter.Value != null) v.Value = Convert(Evaluate(parameter.Value, definition, scope), v.Type);
+                if (parameter.Value != null) v.Value = Convert(Evaluate(parameter.Value, scope), v.Type);
                 scope[parameter.VariableName.Value.ToLowerInvariant()] = v;
             }
             HashSet<string> given = new HashSet<string>();
@@ -150,13 +150,13 @@ namespace SqlServer
                     foreach (DeclareVariableElement element in declare.Declarations)
                     {
                         Variable v = new Variable { Type = TypeOf(element.DataType) };
-                        if (element.Value != null) v.Value = Convert(Evaluate(element.Value, sql, scope), v.Type);
+                        if (element.Value != null) v.Value = Convert(Evaluate(element.Value, scope), v.Type);
                         scope[element.VariableName.Value.ToLowerInvariant()] = v;
                     }
                     break;
                 case SetVariableStatement set:
                     Variable target = Lookup(scope, set.Variable.Name);
-                    target.Value = Convert(Evaluate(set.Expression, sql, scope), target.Type);
+                    target.Value = Convert(Evaluate(set.Expression, scope), target.Type);
                     break;
                 case SelectStatement select:
                     Select(select, scope, output);
@@ -166,7 +166,7 @@ namespace SqlServer
                     if (procedure == null) throw new SqlError(2812, "Only stored procedures can be executed.");
                     List<KeyValuePair<string, object>> args = new List<KeyValuePair<string, object>>();
                     foreach (ExecuteParameter p in procedure.Parameters)
-                        args.Add(new KeyValuePair<string, object>(p.Variable.Name, Evaluate(p.ParameterValue, sql, scope)));
+                        args.Add(new KeyValuePair<string, object>(p.Variable.Name, Evaluate(p.ParameterValue, scope)));
                     ExecuteProcedure(procedure.ProcedureReference.ProcedureReference.Name.BaseIdentifier.Value, args, output);
                     break;
                 case AlterTableAlterColumnStatement:
@@ -214,7 +214,7 @@ namespace SqlServer
             return v;
         }
 
-        private object Evaluate(ScalarExpression expression, string sql, Dictionary<string, Variable> scope)
+        private object Evaluate(ScalarExpression expression, Dictionary<string, Variable> scope)
         {
             return Scalar("SELECT " + Translate(expression, scope), Bind(scope));
         }
@@ -273,14 +273,15 @@ namespace SqlServer
                 using (SqliteDataReader reader = c.ExecuteReader())
                 {
                     List<ColType?> types = new List<ColType?>();
+                    System.Data.DataTable schema = reader.GetSchemaTable();
                     for (int i = 0; i < reader.FieldCount; i++)
                     {
                         ColType? type = null;
                         if (spec != null) type = Hint(spec.SelectElements, i, reader.FieldCount, scope);
                         if (type == null)
                         {
-                            string declared = reader.GetSchemaTable().Rows[i]["DataTypeName"] as string;
-                            if (!string.IsNullOrEmpty(declared) && reader.GetSchemaTable().Rows[i]["BaseColumnName"] is string) type = TypeOf(declared);
+                            string declared = schema.Rows[i]["DataTypeName"] as string;
+                            if (!string.IsNullOrEmpty(declared) && schema.Rows[i]["BaseColumnName"] is string) type = TypeOf(declared);
                         }
                         types.Add(type);
                         result.Columns.Add(new Column { Name = reader.GetName(i) });
