@@ -421,9 +421,8 @@ namespace iTunesLib
         {
             if (From.Kind == ITPlaylistKind.ITPlaylistKindLibrary)
             {
-                foreach (Playlist playlist in Data.Source.PlaylistList)
-                    if (playlist != From) playlist.TrackList.RemoveAll(t => t == Data);
-                From.TrackList.Remove(Data);
+                // The library playlist is among the source's playlists, so this empties it too.
+                foreach (Playlist playlist in Data.Source.PlaylistList) playlist.TrackList.RemoveAll(t => t == Data);
             }
             else From.TrackList.Remove(Data);
         }
