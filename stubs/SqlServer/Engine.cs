@@ -87,12 +87,25 @@ namespace SqlServer
                 if (parameter.Value != null) v.Value = Convert(Evaluate(parameter.Value, scope), v.Type);
                 scope[parameter.VariableName.Value.ToLowerInvariant()] = v;
             }
+            // An argument with no name is bound by position, as long as no named one came before it.
             HashSet<string> given = new HashSet<string>();
-            foreach (KeyValuePair<string, object> arg in args)
+            bool named = false;
+            for (int i = 0; i < args.Count; i++)
             {
-                string key = arg.Key.ToLowerInvariant();
-                if (!scope.ContainsKey(key)) throw new SqlError(8145, string.Format("{0} is not a parameter for procedure {1}.", arg.Key, name));
-                scope[key].Value = Convert(arg.Value, scope[key].Type);
+                string key;
+                if (string.IsNullOrEmpty(args[i].Key))
+                {
+                    if (named) throw new SqlError(119, string.Format("Must pass parameter number {0} and subsequent parameters as '@name = value'. After the form '@name = value' has been used, all subsequent parameters must be passed in the form '@name = value'.", i + 1));
+                    if (i >= procedure.Parameters.Count) throw new SqlError(8144, string.Format("Procedure or function {0} has too many arguments specified.", name));
+                    key = procedure.Parameters[i].VariableName.Value.ToLowerInvariant();
+                }
+                else
+                {
+                    named = true;
+                    key = args[i].Key.ToLowerInvariant();
+                    if (!scope.ContainsKey(key)) throw new SqlError(8145, string.Format("{0} is not a parameter for procedure {1}.", args[i].Key, name));
+                }
+                scope[key].Value = Convert(args[i].Value, scope[key].Type);
                 given.Add(key);
             }
             foreach (ProcedureParameter parameter in procedure.Parameters)
@@ -166,7 +179,7 @@ namespace SqlServer
                     if (procedure == null) throw new SqlError(2812, "Only stored procedures can be executed.");
                     List<KeyValuePair<string, object>> args = new List<KeyValuePair<string, object>>();
                     foreach (ExecuteParameter p in procedure.Parameters)
-                        args.Add(new KeyValuePair<string, object>(p.Variable.Name, Evaluate(p.ParameterValue, scope)));
+                        args.Add(new KeyValuePair<string, object>(p.Variable?.Name, Evaluate(p.ParameterValue, scope)));
                     ExecuteProcedure(procedure.ProcedureReference.ProcedureReference.Name.BaseIdentifier.Value, args, output);
                     break;
                 case AlterTableAlterColumnStatement:
@@ -324,6 +337,7 @@ namespace SqlServer
             if (e is CastCall cast) return TypeOf(cast.DataType);
             if (e is ConvertCall convert) return TypeOf(convert.DataType);
             if (e is VariableReference v) return Lookup(scope, v.Name).Type;
+            if (e is FunctionCall f && f.FunctionName.Value.Equals("GETDATE", StringComparison.OrdinalIgnoreCase)) return ColType.DateTime;
             return null;
         }
 
@@ -400,8 +414,10 @@ namespace SqlServer
             fragment.Accept(rewrites);
             IList<TSqlParserToken> tokens = fragment.ScriptTokenStream;
             StringBuilder sb = new StringBuilder();
+            string after;
             for (int i = first; i <= last; i++)
             {
+                if (i > first && rewrites.After.TryGetValue(i - 1, out after)) sb.Append(' ').Append(after).Append(' ');
                 KeyValuePair<int, string> rewrite;
                 if (rewrites.At.TryGetValue(i, out rewrite)) { sb.Append(' ').Append(rewrite.Value).Append(' '); i = rewrite.Key; continue; }
                 TSqlParserToken t = tokens[i];
@@ -419,6 +435,7 @@ namespace SqlServer
                     default: sb.Append(t.Text); break;
                 }
             }
+            if (rewrites.After.TryGetValue(last, out after)) sb.Append(' ').Append(after);
             return sb.ToString();
         }
 
@@ -427,6 +444,8 @@ namespace SqlServer
             private readonly Dictionary<string, Variable> _scope;
             /// <summary>First token index → (last token index, replacement); the widest wins.</summary>
             public readonly Dictionary<int, KeyValuePair<int, string>> At = new Dictionary<int, KeyValuePair<int, string>>();
+            /// <summary>Token index → text that follows that token.</summary>
+            public readonly Dictionary<int, string> After = new Dictionary<int, string>();
 
             public Rewrites(Dictionary<string, Variable> scope) { _scope = scope; }
 
@@ -457,10 +476,27 @@ namespace SqlServer
                 return "CAST(" + Translate(value, _scope) + " AS " + (TypeOf(type) == ColType.DateTime ? "TEXT" : Translate(type, _scope)) + ")";
             }
 
+            /// <summary>TOP n becomes a LIMIT after the query's ORDER BY.</summary>
+            public override void Visit(QuerySpecification node)
+            {
+                if (node.TopRowFilter == null) return;
+                Add(node.TopRowFilter, string.Empty);
+                After[node.LastTokenIndex] = "LIMIT " + Translate(node.TopRowFilter.Expression, _scope);
+            }
+
             public override void Visit(FunctionCall node)
             {
-                if (node.FunctionName.Value.Equals("OBJECT_ID", StringComparison.OrdinalIgnoreCase) && node.Parameters.Count > 0)
-                    Add(node, "(SELECT object_id FROM sys_objects WHERE object_id = __objname(" + Translate(node.Parameters[0], _scope) + "))");
+                string[] args = node.Parameters.Select(p => Translate(p, _scope)).ToArray();
+                switch (node.FunctionName.Value.ToUpperInvariant())
+                {
+                    case "OBJECT_ID":
+                        if (args.Length > 0) Add(node, "(SELECT object_id FROM sys_objects WHERE object_id = __objname(" + args[0] + "))");
+                        break;
+                    case "GETDATE": Add(node, "strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')"); break;
+                    case "NEWID": Add(node, "lower(hex(randomblob(16)))"); break;
+                    case "ISNULL": Add(node, "ifnull(" + string.Join(", ", args) + ")"); break;
+                    case "LEN": Add(node, "length(rtrim(" + string.Join(", ", args) + "))"); break;
+                }
             }
 
             public override void Visit(SelectSetVariable node)

@@ -46,6 +46,7 @@ namespace SqlServer
             }
             catch (IOException) { }
             catch (SocketException) { }
+            catch (Exception e) { Console.Error.WriteLine(e); }
             finally
             {
                 if (_session != null) _session.Dispose();
@@ -194,9 +195,9 @@ namespace SqlServer
                 _session.ExecuteBatch(sql, this);
                 Done(0xFD, 0x0000, 0);
             }
-            catch (SqlError e)
+            catch (Exception e)
             {
-                Error(e.Number, 16, e.Message);
+                Error((e as SqlError)?.Number ?? 50000, 16, e.Message);
                 Done(0xFD, 0x0002, 0);
             }
             Send();
@@ -224,9 +225,9 @@ namespace SqlServer
                 U8(0x79); U32(0);
                 Done(0xFE, 0x0000, 0);
             }
-            catch (SqlError e)
+            catch (Exception e)
             {
-                Error(e.Number, 16, e.Message);
+                Error((e as SqlError)?.Number ?? 50000, 16, e.Message);
                 Done(0xFE, 0x0002, 0);
             }
             Send();
