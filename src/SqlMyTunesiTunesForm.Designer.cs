@@ -298,6 +298,7 @@ namespace SqlMyTunesiTunes
             this.fieldsView.AutoArrange = false;
             this.fieldsView.BackColor = System.Drawing.SystemColors.Window;
             this.fieldsView.CheckBoxes = true;
+            this.fieldsView.ContextMenuStrip = this.fieldMenuStrip;
             this.fieldsView.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
             this.fieldnameCol});
             this.fieldsView.FullRowSelect = true;
@@ -422,6 +423,7 @@ namespace SqlMyTunesiTunes
             // 
             // allowNullsMenuItem
             // 
+            this.allowNullsMenuItem.CheckOnClick = true;
             this.allowNullsMenuItem.Name = "allowNullsMenuItem";
             this.allowNullsMenuItem.Size = new System.Drawing.Size(181, 22);
             this.allowNullsMenuItem.Text = "Allow NULL values";

@@ -1373,7 +1373,7 @@ namespace SqlMyTunesiTunes
             }
             ActionItem action = (ActionItem) node.Tag;
             actions.Remove(action);
-            this.actionsTree.Nodes.Remove(node);
+            node.Remove();
         }
 
         private void upButton_Click(object sender, EventArgs e)
@@ -1989,7 +1989,7 @@ namespace SqlMyTunesiTunes
 
                 ActionItem action = (ActionItem) e.Node.Tag;
                 actions.Remove(action);
-                this.actionsTree.Nodes.Remove(e.Node);
+                e.Node.Remove();
             }
             else
             {
