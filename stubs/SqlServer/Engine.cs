@@ -486,17 +486,21 @@ namespace SqlServer
 
             public override void Visit(FunctionCall node)
             {
-                string[] args = node.Parameters.Select(p => Translate(p, _scope)).ToArray();
                 switch (node.FunctionName.Value.ToUpperInvariant())
                 {
                     case "OBJECT_ID":
-                        if (args.Length > 0) Add(node, "(SELECT object_id FROM sys_objects WHERE object_id = __objname(" + args[0] + "))");
+                        if (node.Parameters.Count > 0) Add(node, "(SELECT object_id FROM sys_objects WHERE object_id = __objname(" + Translate(node.Parameters[0], _scope) + "))");
                         break;
                     case "GETDATE": Add(node, "strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')"); break;
                     case "NEWID": Add(node, "lower(hex(randomblob(16)))"); break;
-                    case "ISNULL": Add(node, "ifnull(" + string.Join(", ", args) + ")"); break;
-                    case "LEN": Add(node, "length(rtrim(" + string.Join(", ", args) + "))"); break;
+                    case "ISNULL": Add(node, "ifnull(" + Arguments(node) + ")"); break;
+                    case "LEN": Add(node, "length(rtrim(" + Arguments(node) + "))"); break;
                 }
+            }
+
+            private string Arguments(FunctionCall node)
+            {
+                return string.Join(", ", node.Parameters.Select(p => Translate(p, _scope)));
             }
 
             public override void Visit(SelectSetVariable node)
