@@ -1275,7 +1275,8 @@ namespace SqlMyTunesiTunes
 
                 p = new SqlParameter();
                 p.ParameterName = "@shared";
-                p.Value = DBNull.Value;
+                // Only user playlists can be shared, and the column takes no NULL.
+                p.Value = false;
                 sqlComm.Parameters.Add(p);
 
                 p = new SqlParameter();
@@ -1291,7 +1292,8 @@ namespace SqlMyTunesiTunes
 
                 p = new SqlParameter();
                 p.ParameterName = "@specialKind";
-                p.Value = DBNull.Value;
+                // Only user playlists have a special kind; the others are stored as "None".
+                p.Value = ITUserPlaylistSpecialKind.ITUserPlaylistSpecialKindNone.ToString().Replace("ITUserPlaylistSpecialKind", string.Empty);
                 sqlComm.Parameters.Add(p);
 
                 p = new SqlParameter();

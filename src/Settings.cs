@@ -336,20 +336,20 @@ namespace SqlMyTunesiTunes
                                     // Save.
                                     long sourceID = long.Parse(xmlSqlMyTunesiTunesAttribute.InnerText, System.Globalization.NumberStyles.HexNumber);
 
+                                    // SourceOptions is the dictionary Save iterates, so the ID
+                                    // is added to it only after the other four per-source
+                                    // dictionaries below hold it.
+                                    ulong sourceOptions;
                                     xmlSqlMyTunesiTunesAttribute = xmlSource.Attributes["Options"];
                                     if (xmlSqlMyTunesiTunesAttribute != null)
                                     {
-                                        // Add throws on a duplicate source ID, which ends the load
-                                        // through the outer catch. SourceOptions is the dictionary
-                                        // Save iterates, so every ID added here must also be added
-                                        // to the other four per-source dictionaries below.
-                                        SourceOptions.Add(sourceID, UInt64.Parse(xmlSqlMyTunesiTunesAttribute.InnerText, NumberStyles.AllowHexSpecifier));
+                                        sourceOptions = UInt64.Parse(xmlSqlMyTunesiTunesAttribute.InnerText, NumberStyles.AllowHexSpecifier);
                                     }
                                     else
                                     {
                                         // A source without an Options attribute gets 0 and is
                                         // still kept.
-                                        SourceOptions.Add(sourceID, 0);
+                                        sourceOptions = 0;
                                     }
 
                                     SqlConfiguration sqlConfig = new SqlConfiguration();
@@ -501,6 +501,10 @@ namespace SqlMyTunesiTunes
                                         // in a list and not keyed.
                                         actions.Add(action);
                                     }
+
+                                    // Add throws on a duplicate source ID, which ends the load
+                                    // through the outer catch.
+                                    SourceOptions.Add(sourceID, sourceOptions);
                                 }
                             }
                         }

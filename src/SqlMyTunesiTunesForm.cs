@@ -225,17 +225,22 @@ namespace SqlMyTunesiTunes
                 this.fieldsView.BeginUpdate();
                 this.playlistTree.BeginUpdate();
 
-                if (fillFields == true)
+                try
                 {
-                    this.FillFieldsView(iTunes, Settings.Fields[source.ID]);
+                    if (fillFields == true)
+                    {
+                        this.FillFieldsView(iTunes, Settings.Fields[source.ID]);
+                    }
+                    if (fillTree == true)
+                    {
+                        this.RefreshTree(iTunes, Settings.Playlists[source.ID]);
+                    }
                 }
-                if (fillTree == true)
+                finally
                 {
-                    this.RefreshTree(iTunes, Settings.Playlists[source.ID]);
+                    this.fieldsView.EndUpdate();
+                    this.playlistTree.EndUpdate();
                 }
-
-                this.fieldsView.EndUpdate();
-                this.playlistTree.EndUpdate();
 
                 // GetAllNodes lists parents before their children, so a check pushed down to a
                 // child here is seen again when the walk reaches that child's own children.
@@ -1416,9 +1421,9 @@ namespace SqlMyTunesiTunes
             node.Remove();
             parent.Nodes.Insert(targetPos, node);
 
-            // The settings list holds actions of all types in one sequence, so the item moves one
-            // place in that sequence.
-            int newPos = actions.IndexOf(action) - 1;
+            // The settings list holds actions of all types in one sequence, so the item moves to
+            // the place of the same-type action it passed in the tree.
+            int newPos = actions.IndexOf((ActionItem) parent.Nodes[targetPos + 1].Tag);
             if (newPos < 0)
             {
                 return;
@@ -1471,7 +1476,7 @@ namespace SqlMyTunesiTunes
             node.Remove();
             parent.Nodes.Insert(targetPos, node);
 
-            int newPos = actions.IndexOf(action) + 1;
+            int newPos = actions.IndexOf((ActionItem) parent.Nodes[targetPos - 1].Tag);
             if (newPos >= actions.Count)
             {
                 return;
@@ -1733,6 +1738,9 @@ namespace SqlMyTunesiTunes
 
         private void SqlMyTunesiTunesForm_FormClosing(object sender, FormClosingEventArgs e)
         {
+            // A close cancelled during a run leaves everything in place until the run ends.
+            if (e.Cancel) return;
+
             // Tells actionsTree_DrawNode to stop painting while the form is torn down.
             this._closing = true;
 
@@ -1942,6 +1950,12 @@ namespace SqlMyTunesiTunes
             }
 
 			e.Graphics.DrawString(e.Node.Text, fo, textBrush, hilightBounds.Left,  hilightBounds.Top + 2);
+			// The disabled colours are the only brushes made here, so only they are disposed.
+			if (!e.Node.IsEditing && !this.actionsTree.Enabled)
+			{
+				textBrush.Dispose();
+				backgroundBrush.Dispose();
+			}
 			if ((e.State & TreeNodeStates.Focused) != 0 && !e.Node.IsEditing)
 			{
                 Pen drawOptions = new Pen(Color.Black);

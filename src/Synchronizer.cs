@@ -62,10 +62,9 @@ namespace SqlMyTunesiTunes
             // ParameterizedThreadStart accepts a single object. The order here must match the
             // unpacking in Go.
             Thread t = new Thread(Go);
-            t.Start(new object[]{logFilename, sources, execItems});
-            // The status is set after the thread starts. A very fast Go could reach its end first,
-            // and this line would then overwrite Idle with Running.
+            // The status is set before the thread starts, so a very fast Go ends at Idle.
             Running = StatusEnum.Running;
+            t.Start(new object[]{logFilename, sources, execItems});
         }
 
         /// <summary>
@@ -708,7 +707,8 @@ namespace SqlMyTunesiTunes
                                             {
                                                 // A true Delete column removes the track and skips
                                                 // all other columns. A missing column throws and is
-                                                // ignored, so the track is updated instead.
+                                                // ignored, so the track is updated instead; a failed
+                                                // delete is logged and the row skipped.
                                                 object delete = dr["Delete"];
                                                 if ((delete != null) && (delete is bool) && ((bool)delete == true))
                                                 {
@@ -720,7 +720,12 @@ namespace SqlMyTunesiTunes
                                                     continue;
                                                 }
                                             }
-                                            catch { }
+                                            catch (ArgumentException) { }
+                                            catch (Exception exd)
+                                            {
+                                                Logger.WriteError(exd.Message);
+                                                continue;
+                                            }
 
                                             if (track is iTunesLib.IITFileOrCDTrack)
                                             {
@@ -1413,7 +1418,10 @@ namespace SqlMyTunesiTunes
                                                         playlist.Delete();
                                                         Logger.WritePlaylistDeleted(deletePlaylistName);
                                                     }
-                                                    catch { }
+                                                    catch (Exception exd)
+                                                    {
+                                                        Logger.WriteError(exd.Message);
+                                                    }
                                                 }
                                             }
                                             else if ((pi.Name == string.Empty) && (pi.Path == string.Empty))

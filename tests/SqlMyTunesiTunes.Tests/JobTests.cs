@@ -43,9 +43,13 @@ namespace SqlMyTunesiTunes.Tests
             Assert.Equal("Successful", h.Log().SelectSingleNode("/SqlMyTunesiTunes/Result").InnerText);
 
             // "Export all source entries" adds the library's tracks that no selected playlist holds.
+            // The library playlist is no user playlist: it has no Shared or SpecialKind of its own.
             Settings.SourceOptions[Harness.LibraryID] = 3;
+            h.SelectPlaylist(unchecked((long)0xA0000000C0000001));
             Assert.Equal("Successfully exported 5 entries.", h.Run());
             Assert.Equal(5, _sql.Query("export", "SELECT * FROM Files").Rows.Count);
+            DataRow library = _sql.Query("export", "SELECT * FROM Playlists WHERE [PlaylistID] = N'A0000000C0000001'").Rows[0];
+            Assert.Equal(new object[] { "Library", false, "None" }, new[] { library["Kind"], library["Shared"], library["SpecialKind"] });
         }
 
         [Fact]
@@ -154,11 +158,31 @@ namespace SqlMyTunesiTunes.Tests
                 Assert.Equal("False|700|900|127.0.0.1|settings|Pa55&word|False|Year:False|A0000000C0000002:True|6:UpdatesToSource:FixTracks:True",
                     ((string)domain.GetData("read")).Replace(_sql.Server, "127.0.0.1"));
                 AppDomain.Unload(domain);
+
+                // A source that fails to load (an unknown type) is left out of the next save, and the
+                // sources added after the load, as the main window adds iTunes' own, are still written.
+                File.WriteAllText(file, File.ReadAllText(file).Replace("</Sources>", "<Source ID=\"1\" Options=\"0\" Type=\"Oracle\" /></Sources>"));
+                domain = AppDomain.CreateDomain("resave", null, AppDomain.CurrentDomain.SetupInformation);
+                domain.DoCallBack(AddSourceAndSave);
+                AppDomain.Unload(domain);
+                string saved = File.ReadAllText(file);
+                Assert.Contains("<Source ID=\"2\"", saved);
+                Assert.DoesNotContain("<Source ID=\"1\"", saved);
             }
             finally
             {
                 File.Delete(file);
             }
+        }
+
+        private static void AddSourceAndSave()
+        {
+            Settings.SourceOptions.Add(2, 0);
+            Settings.SqlConfigurations.Add(2, new SqlConfiguration());
+            Settings.Fields.Add(2, Settings.GetDefaultFields());
+            Settings.Playlists.Add(2, new Dictionary<long, PlaylistItem>());
+            Settings.Actions.Add(2, Settings.GetDefaultActions());
+            Settings.Save(700, 900);
         }
 
         private static void ReadSettings()
