@@ -142,11 +142,11 @@ namespace SqlMyTunesiTunes
                             // Settings written by versions before 1250 get bit 512 forced on. That
                             // bit enables the update check below, so older users are opted in when
                             // they upgrade.
-                            Options = Options | 512;
+                            Options = Options | App.CHECKFORUPDATES;
                         }
 
                         // Get latest version
-                        if ((Options & 512) > 0)
+                        if ((Options & App.CHECKFORUPDATES) > 0)
                         {
                             try
                             {

@@ -147,7 +147,7 @@ namespace SqlMyTunesiTunes
 
             try
             {
-                iTunes = this._synchronizer.GetiTunes((Settings.Options & 16ul) != 0);
+                iTunes = this._synchronizer.GetiTunes((Settings.Options & App.MINIMIZEITUNES) != 0);
 
                 if (fillCombo == true)
                 {
@@ -1141,8 +1141,8 @@ namespace SqlMyTunesiTunes
             // Per-source option bits: 1 is "Export this source" and 2 is "Export all source
             // entries". Setting these check boxes raises their CheckedChanged handlers, which
             // write the same bits back.
-            this.exportCheck.Checked = (sourceSpecificOptions & 1ul) != 0;
-            this.syncSourceCheck.Checked = (sourceSpecificOptions & 2ul) != 0;
+            this.exportCheck.Checked = (sourceSpecificOptions & App.EXPORTSOURCE) != 0;
+            this.syncSourceCheck.Checked = (sourceSpecificOptions & App.INCLUDEALLSOURCEENTRIES) != 0;
 
             // If the SQL window is still open, it is switched to this source's connection
             // settings.
@@ -1265,14 +1265,14 @@ namespace SqlMyTunesiTunes
             iTunesSource src = (iTunesSource) this.sourceCombo.SelectedItem;
             if (this.syncSourceCheck.Checked == true)
             {
-                Settings.SourceOptions[src.ID] |= 2ul;
+                Settings.SourceOptions[src.ID] |= App.INCLUDEALLSOURCEENTRIES;
             }
             else
             {
                 // Setting the bit and then toggling it always clears it, whatever its previous
                 // state. Options 3 becomes 3 | 2 = 3, then 3 ^ 2 = 1; options 1 becomes 3, then 1.
-                Settings.SourceOptions[src.ID] |= 2ul;
-                Settings.SourceOptions[src.ID] ^= 2ul;
+                Settings.SourceOptions[src.ID] |= App.INCLUDEALLSOURCEENTRIES;
+                Settings.SourceOptions[src.ID] ^= App.INCLUDEALLSOURCEENTRIES;
             }
         }
 
@@ -1281,14 +1281,14 @@ namespace SqlMyTunesiTunes
             iTunesSource src = (iTunesSource) this.sourceCombo.SelectedItem;
             if (this.exportCheck.Checked == true)
             {
-                Settings.SourceOptions[src.ID] |= 1ul;
+                Settings.SourceOptions[src.ID] |= App.EXPORTSOURCE;
             }
             else
             {
                 // Same set-then-toggle clear for bit 1. Options 3 becomes 3, then 2; options 2
                 // becomes 3, then 2.
-                Settings.SourceOptions[src.ID] |= 1ul;
-                Settings.SourceOptions[src.ID] ^= 1ul;
+                Settings.SourceOptions[src.ID] |= App.EXPORTSOURCE;
+                Settings.SourceOptions[src.ID] ^= App.EXPORTSOURCE;
             }
 
             // Reinitialize actions with updated export option.

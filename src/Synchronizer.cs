@@ -105,7 +105,7 @@ namespace SqlMyTunesiTunes
                 catch { }
                 // Option bit 1 makes the logger write to its own location. That file name is
                 // returned from Destroy and passed to the final progress event.
-                if ((Settings.Options & 1UL) > 0) Logger.Create();
+                if ((Settings.Options & App.LOGTOCLIPBOARD) > 0) Logger.Create();
                 else Logger.Create(logFilename);
 
                 try
@@ -121,13 +121,13 @@ namespace SqlMyTunesiTunes
                     try
                     {
                         this.UpdateProgress(new ProgressEventArgs("Looking for iTunes..."));
-                        iTunes = GetiTunes((Settings.Options & 16UL) != 0);
+                        iTunes = GetiTunes((Settings.Options & App.MINIMIZEITUNES) != 0);
                         Logger.WriteiTunesHeader(iTunes);
 
                         // Device sync and podcast refresh run only in full runs (execItems null).
                         // Each wait polls every 100 ms, so a stop request is noticed within about
                         // a tenth of a second during the countdown.
-                        if ((execItems == null) && ((Settings.Options & 64UL) > 0))
+                        if ((execItems == null) && ((Settings.Options & App.SYNCIPODBEFORE) > 0))
                         {
                             DateTime waitTill = DateTime.Now.AddMilliseconds(Settings.WaitTillSyncIPodBeforeExport);
                             while (DateTime.Now < waitTill)
@@ -141,7 +141,7 @@ namespace SqlMyTunesiTunes
                             iTunes.UpdateIPod();
                         }
 
-                        if ((execItems == null) && ((Settings.Options & 256UL) > 0))
+                        if ((execItems == null) && ((Settings.Options & App.REFRESHPODCASTS) > 0))
                         {
                             // The first refresh waits WaitTillRefreshPodcastFeeds and each later
                             // one waits WaitBetweenPodcastRefreshIterations. With 0 iterations no
@@ -170,7 +170,7 @@ namespace SqlMyTunesiTunes
 
                         // Option bit 128 syncs the device again after the passes, so it picks up
                         // playlist changes made by this run.
-                        if ((execItems == null) && ((Settings.Options & 128UL) > 0))
+                        if ((execItems == null) && ((Settings.Options & App.SYNCIPODAFTER) > 0))
                         {
                             iTunes.UpdateIPod();
                         }
@@ -202,7 +202,7 @@ namespace SqlMyTunesiTunes
                 {
                     // The logger is always destroyed, even after a failure, so the file handle is
                     // never left open.
-                    if ((Settings.Options & 1UL) > 0) logFilenameSaveAs = Logger.Destroy(true);
+                    if ((Settings.Options & App.LOGTOCLIPBOARD) > 0) logFilenameSaveAs = Logger.Destroy(true);
                     else Logger.Destroy(false);
                 }
             }
@@ -268,7 +268,7 @@ namespace SqlMyTunesiTunes
                 // The indexer throws KeyNotFoundException for a source without stored options.
                 // That ends the whole run.
                 ulong options = Settings.SourceOptions[src.ID];
-                if ((options & 1UL) == 0) continue;
+                if ((options & App.EXPORTSOURCE) == 0) continue;
 
                 this.UpdateProgress(new ProgressEventArgs("Loading source {0}...", src.Name));
                 this.UpdateProgress(new ProgressEventArgs(src));
@@ -549,7 +549,7 @@ namespace SqlMyTunesiTunes
                         }
 
                         // Making sure the master playlist is exported...
-                        if (((options & 2UL) > 0) && (matrix != null))
+                        if (((options & App.INCLUDEALLSOURCEENTRIES) > 0) && (matrix != null))
                         {
                             int matrixTracksCount = matrix.Count;
                             this.UpdateProgress(new ProgressEventArgs(1, matrixTracksCount, 1));
