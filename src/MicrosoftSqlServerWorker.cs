@@ -1061,7 +1061,7 @@ namespace SqlMyTunesiTunes
                             p.Value = track.Rating;
                             break;
                         case FieldEnum.RatingKind:
-                            p.Value = track.ratingKind.ToString().Replace("ITRatingKind", string.Empty); ;
+                            p.Value = track.ratingKind.ToString().Replace("ITRatingKind", string.Empty);
                             break;
                         case FieldEnum.ReleaseDate:
                             if (track.ReleaseDate == App.NULLDATE)
@@ -1085,10 +1085,9 @@ namespace SqlMyTunesiTunes
                         case FieldEnum.Size: // .NET can only handle 31 bits in an int
                             // The track size comes as two 32-bit halves and is joined into one
                             // 64-bit value, so files over 2 GB are not truncated.
-                            long longVal =
+                            p.Value =
                                 Synchronizer.GetLongFromTwoInts(
                                     track.Size64High, track.Size64Low);
-                            p.Value = longVal;
                             break;
                         case FieldEnum.Show:
                             if ((track.Show == null) || (track.Show == string.Empty))
@@ -1381,14 +1380,14 @@ namespace SqlMyTunesiTunes
 
                 p = new SqlParameter();
                 p.ParameterName = "@kind";
-                p.Value = kind.ToString().Replace("ITPlaylistKind", string.Empty); ;
+                p.Value = kind.ToString().Replace("ITPlaylistKind", string.Empty);
                 sqlComm.Parameters.Add(p);
 
                 p = new SqlParameter();
                 p.ParameterName = "@specialKind";
                 // The "ITUserPlaylistSpecialKind" prefix is removed so only the short kind name is
                 // stored.
-                p.Value = specialKind.ToString().Replace("ITUserPlaylistSpecialKind", string.Empty); ;
+                p.Value = specialKind.ToString().Replace("ITUserPlaylistSpecialKind", string.Empty);
                 sqlComm.Parameters.Add(p);
 
                 p = new SqlParameter();
@@ -1449,16 +1448,12 @@ namespace SqlMyTunesiTunes
 
         public override DataSet ExecutePlaylistManagementStoredProcedure(string sp)
         {
-            DataSet ds = 
-                GetDataSetFromStoredProcedure(sp);
-            return ds;
+            return GetDataSetFromStoredProcedure(sp);
         }
 
         public override DataSet ExecuteUpdateSourceStoredProcedure(string sp)
         {
-            DataSet ds = 
-                GetDataSetFromStoredProcedure(sp);
-            return ds;
+            return GetDataSetFromStoredProcedure(sp);
         }
 
         protected DataSet GetDataSetFromStoredProcedure(string sp)

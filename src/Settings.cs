@@ -4,7 +4,6 @@ using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 using System.Xml;
-using SqlMyTunesiTunes;
 
 namespace SqlMyTunesiTunes
 {

@@ -150,8 +150,7 @@ namespace SqlMyTunesiTunes
                         var src = new iTunesSource();
                         src.ID = 0;
                         src.Name = "TEST";
-                    	MicrosoftSqlServerWorker worker;
-                        using (worker = new MicrosoftSqlServerWorker(src, serverBox.Text, dbBox.Text, uidBox.Text, pwdBox.Text, winAuthCheck.Checked))
+                        using (MicrosoftSqlServerWorker worker = new MicrosoftSqlServerWorker(src, serverBox.Text, dbBox.Text, uidBox.Text, pwdBox.Text, winAuthCheck.Checked))
                         {
                             worker.TestConnection();
                             connText.Text = "Successful.";

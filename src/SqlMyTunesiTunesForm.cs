@@ -718,7 +718,7 @@ namespace SqlMyTunesiTunes
             catch
             {
                 current = new PlaylistItem();
-                current.ID = (long) 0;
+                current.ID = 0;
                 playlists.Add(0, current);
             }
 
@@ -1029,8 +1029,6 @@ namespace SqlMyTunesiTunes
             }
             else
             {
-                ToolStripMenuItem deselectAllMenuItem = (ToolStripMenuItem) this.treeContextMenu.Items["deselectAllMenuItem"];
-
                 PlaylistItem playlist = (PlaylistItem) selected.Tag;
                 if (playlist.Root == true || playlist.Folder == true)
                 {
@@ -1972,7 +1970,7 @@ namespace SqlMyTunesiTunes
                 {
                     if (drawOptions != null)
                     {
-                        ((IDisposable) drawOptions).Dispose();
+                        drawOptions.Dispose();
                     }
                 }
 			}
@@ -2023,8 +2021,8 @@ namespace SqlMyTunesiTunes
 
         private void actionsTree_KeyUp(object sender, KeyEventArgs e)
         {
-            // KeyValue 113 is Keys.F2; F2 without modifiers starts renaming an action.
-            if (e.KeyValue == 113 && !e.Shift && !e.Control && !e.Alt)
+            // F2 without modifiers starts renaming an action.
+            if (e.KeyCode == Keys.F2 && !e.Shift && !e.Control && !e.Alt)
             {
                 if (this.actionsTree.SelectedNode != null && this.actionsTree.SelectedNode.Tag != null)
                 {

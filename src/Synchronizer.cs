@@ -736,8 +736,7 @@ namespace SqlMyTunesiTunes
                                                 {
                                                     // Move Artwork is optional. If it is missing or not
                                                     // a bool, it counts as false.
-                                                    object moveArtworkObject = dr["Move Artwork"];
-                                                    moveArtwork = (bool)moveArtworkObject;
+                                                    moveArtwork = (bool)dr["Move Artwork"];
                                                 }
                                                 catch { }
 
@@ -1753,7 +1752,7 @@ namespace SqlMyTunesiTunes
             int index = playlistPath.LastIndexOf('\x0B');
             if (index >= 0)
             {
-                path = playlistPath.Substring(0, playlistPath.Length - (playlistPath.Length - index));
+                path = playlistPath.Substring(0, index);
                 pName = playlistPath.Substring(index + 1);
             }
             else
