@@ -159,16 +159,16 @@ namespace SqlMyTunesiTunes
                     {
                         // Get source ids
                         object refObject = iTunesSrc;
-                        int srcId1;
-                        int srcId2;
+                        int srcIDHigh;
+                        int srcIDLow;
 
-                        iTunes.GetITObjectPersistentIDs(ref refObject, out srcId1, out srcId2);
+                        iTunes.GetITObjectPersistentIDs(ref refObject, out srcIDHigh, out srcIDLow);
 
                         iTunesSource src = new iTunesSource();
                         // Sources and playlists are keyed everywhere by the two persistent ID
                         // halves combined into one long. FillTree and the parent walk use the same
                         // conversion, so the keys must be built the same way in every place.
-                        src.ID = Synchronizer.GetLongFromTwoInts(srcId1, srcId2);
+                        src.ID = Synchronizer.GetLongFromTwoInts(srcIDHigh, srcIDLow);
 
                         // Combo items are new objects on every fill, so the previous selection is
                         // found again by ID rather than by reference. i counts only the sources
@@ -609,14 +609,14 @@ namespace SqlMyTunesiTunes
             {
                 // Get source ids
                 object refObject = iTunesSource;
-                int srcId1;
-                int srcId2;
+                int srcIDHigh;
+                int srcIDLow;
 
-                iTunes.GetITObjectPersistentIDs(ref refObject, out srcId1, out srcId2);
+                iTunes.GetITObjectPersistentIDs(ref refObject, out srcIDHigh, out srcIDLow);
 
-                long source_id = Synchronizer.GetLongFromTwoInts(srcId1, srcId2);
+                long sourceID = Synchronizer.GetLongFromTwoInts(srcIDHigh, srcIDLow);
 
-                if (selectedSource.ID == source_id)
+                if (selectedSource.ID == sourceID)
                 {
                     iSource = iTunesSource;
                     break;
@@ -746,16 +746,16 @@ namespace SqlMyTunesiTunes
                     for (IITUserPlaylist currentParent = userPlaylist.Parent; currentParent != null; currentParent = currentParent.Parent)
                     {
                         object refObject = currentParent;
-                        int srcId1;
-                        int srcId2;
+                        int parentIDHigh;
+                        int parentIDLow;
 
-                        iTunes.GetITObjectPersistentIDs(ref refObject, out srcId1, out srcId2);
+                        iTunes.GetITObjectPersistentIDs(ref refObject, out parentIDHigh, out parentIDLow);
 
-                        long source_id = Synchronizer.GetLongFromTwoInts(srcId1, srcId2);
+                        long parentID = Synchronizer.GetLongFromTwoInts(parentIDHigh, parentIDLow);
 
                         // Every ancestor is a playlist of the same source, so the first loop has
                         // already added its item under this ID.
-                        parents.Insert(0, playlists[source_id]);
+                        parents.Insert(0, playlists[parentID]);
                     }
 
                     // Each ancestor is added beneath the one before it, the first beneath the
@@ -823,9 +823,9 @@ namespace SqlMyTunesiTunes
                 List<TreeNode> nodes = GetAllNodes(this.playlistTree);
                 foreach (TreeNode node in nodes)
                 {
-                    PlaylistItem niPlaylist = (PlaylistItem) node.Tag;
+                    PlaylistItem nodePlaylist = (PlaylistItem) node.Tag;
 
-                    if (niPlaylist.ID == plparent.ID)
+                    if (nodePlaylist.ID == plparent.ID)
                     {
                         parentNode = node;
                         break;
@@ -1956,21 +1956,21 @@ namespace SqlMyTunesiTunes
 			}
 			if ((e.State & TreeNodeStates.Focused) != 0 && !e.Node.IsEditing)
 			{
-                Pen drawOptions = new Pen(Color.Black);
+                Pen focusPen = new Pen(Color.Black);
                 try
                 {
-                    drawOptions.DashStyle = DashStyle.Dot;
+                    focusPen.DashStyle = DashStyle.Dot;
                     Rectangle rect = hilightBounds;
                     // DrawRectangle covers one pixel more than the given size, so the height is
                     // reduced to keep the bottom of the dotted focus frame inside the node.
                     rect.Size = new Size(rect.Width, rect.Height - 1);
-                    e.Graphics.DrawRectangle(drawOptions, rect);
+                    e.Graphics.DrawRectangle(focusPen, rect);
                 }
                 finally
                 {
-                    if (drawOptions != null)
+                    if (focusPen != null)
                     {
-                        drawOptions.Dispose();
+                        focusPen.Dispose();
                     }
                 }
 			}

@@ -213,16 +213,16 @@ namespace SqlMyTunesiTunes
 
             // A stop, close or shutdown request already stored in Running is kept and reported as
             // it is. Only a run that is still Running is turned into success or error. Running is
-            // then set to Idle, and the final event carries rObj, not Idle.
-            StatusEnum rObj = Running;
-            if (rObj == StatusEnum.Running)
+            // then set to Idle, and the final event carries finalStatus, not Idle.
+            StatusEnum finalStatus = Running;
+            if (finalStatus == StatusEnum.Running)
             {
-                rObj = (success ? StatusEnum.FinishingSuccessful : StatusEnum.FinishingNotSuccessful);
-                Running = rObj;
+                finalStatus = (success ? StatusEnum.FinishingSuccessful : StatusEnum.FinishingNotSuccessful);
+                Running = finalStatus;
             }
             Running = StatusEnum.Idle;
 
-            this.UpdateProgress(new ProgressEventArgs(true, rObj, logFilenameSaveAs));
+            this.UpdateProgress(new ProgressEventArgs(true, finalStatus, logFilenameSaveAs));
         }
 
         /// <summary>
@@ -398,7 +398,7 @@ namespace SqlMyTunesiTunes
                         worker.CreateDefaultInsertDBStoredProcedures(selectedFields);
 
                         // Get the master playlist tracks
-                        iTunesLib.IITTrackCollection matrix = null;
+                        iTunesLib.IITTrackCollection libraryTracks = null;
 
                         // The last library-kind playlist wins. Its tracks are used to export the
                         // whole library and to look tracks up by ID.
@@ -406,18 +406,18 @@ namespace SqlMyTunesiTunes
                         {
                             if (pl.Kind == ITPlaylistKind.ITPlaylistKindLibrary)
                             {
-                                matrix = pl.Tracks;
+                                libraryTracks = pl.Tracks;
                             }
                         }
                         // this will come into effect if the master playlist wasn't found -- which it should always be -- but just checking...
-                        if ((matrix == null) && (srcObject.Playlists.Count > 0)) 
+                        if ((libraryTracks == null) && (srcObject.Playlists.Count > 0)) 
                         { 
                             // COM collections here are 1-based, so [1] is the first playlist.
-                            matrix = srcObject.Playlists[1].Tracks; 
+                            libraryTracks = srcObject.Playlists[1].Tracks; 
                         }
 
                         List<long> exportDBFileIDs;
-                        if (matrix != null) exportDBFileIDs = new List<long>(matrix.Count);
+                        if (libraryTracks != null) exportDBFileIDs = new List<long>(libraryTracks.Count);
                         else exportDBFileIDs = new List<long>();
 
                         // Exporting all the playlists and their tracks...
@@ -549,51 +549,51 @@ namespace SqlMyTunesiTunes
                         }
 
                         // Making sure the master playlist is exported...
-                        if (((options & App.INCLUDEALLSOURCEENTRIES) > 0) && (matrix != null))
+                        if (((options & App.INCLUDEALLSOURCEENTRIES) > 0) && (libraryTracks != null))
                         {
-                            int matrixTracksCount = matrix.Count;
-                            this.UpdateProgress(new ProgressEventArgs(1, matrixTracksCount, 1));
-                            for (int matrixTrackIndex = 1; matrixTrackIndex <= matrixTracksCount; matrixTrackIndex++)
+                            int libraryTracksCount = libraryTracks.Count;
+                            this.UpdateProgress(new ProgressEventArgs(1, libraryTracksCount, 1));
+                            for (int libraryTrackIndex = 1; libraryTrackIndex <= libraryTracksCount; libraryTrackIndex++)
                             {
-                                if ((DateTime.Now > progressLast.AddSeconds(0.5)) || (matrixTrackIndex == matrixTracksCount))
+                                if ((DateTime.Now > progressLast.AddSeconds(0.5)) || (libraryTrackIndex == libraryTracksCount))
                                 {
-                                    this.UpdateProgress(new ProgressEventArgs(matrixTrackIndex, "Exporting {0} of {1} of source \"{2}\"", matrixTrackIndex, matrixTracksCount, src.Name));
+                                    this.UpdateProgress(new ProgressEventArgs(libraryTrackIndex, "Exporting {0} of {1} of source \"{2}\"", libraryTrackIndex, libraryTracksCount, src.Name));
                                     progressLast = DateTime.Now;
                                 }
                                 this.CheckCurrentStatus();
 
-                                iTunesLib.IITTrack matrixTrack;
+                                iTunesLib.IITTrack libraryTrack;
                                 int high;
                                 int low;
                                 try
                                 {
-                                    matrixTrack = matrix[matrixTrackIndex];
-                                    object o = matrixTrack;
+                                    libraryTrack = libraryTracks[libraryTrackIndex];
+                                    object o = libraryTrack;
                                     iTunes.GetITObjectPersistentIDs(ref o, out high, out low);
                                 }
                                 catch
                                 {
                                     continue;
                                 }
-                                long matrixTrackID = GetLongFromTwoInts(high, low);
+                                long libraryTrackID = GetLongFromTwoInts(high, low);
 
-                                if (!exportDBFileIDs.Contains(matrixTrackID))
+                                if (!exportDBFileIDs.Contains(libraryTrackID))
                                 {
-                                    if (matrixTrack is iTunesLib.IITFileOrCDTrack)
+                                    if (libraryTrack is iTunesLib.IITFileOrCDTrack)
                                     {
                                         foreach (ActionItem act in actionsInsertFile)
                                         {
-                                            worker.InsertFileEntry(act.StoredProcedureName, matrixTrackID, selectedFields, (iTunesLib.IITFileOrCDTrack)matrixTrack);
+                                            worker.InsertFileEntry(act.StoredProcedureName, libraryTrackID, selectedFields, (iTunesLib.IITFileOrCDTrack)libraryTrack);
                                         }
                                     }
                                     else
                                     {
                                         foreach (ActionItem act in actionsInsertFile)
                                         {
-                                            worker.InsertFileEntry(act.StoredProcedureName, matrixTrackID, selectedFields, matrixTrack);
+                                            worker.InsertFileEntry(act.StoredProcedureName, libraryTrackID, selectedFields, libraryTrack);
                                         }
                                     }
-                                    exportDBFileIDs.Add(matrixTrackID);
+                                    exportDBFileIDs.Add(libraryTrackID);
                                     nTracks++;
                                 }
                             }
@@ -613,20 +613,20 @@ namespace SqlMyTunesiTunes
                         if (pass == 2)
                         {
 
-                        iTunesLib.IITTrackCollection matrix = null;
+                        iTunesLib.IITTrackCollection libraryTracks = null;
 
                         foreach (iTunesLib.IITPlaylist pl in srcObject.Playlists)
                         {
                             if (pl.Kind == ITPlaylistKind.ITPlaylistKindLibrary)
                             {
-                                matrix = pl.Tracks;
+                                libraryTracks = pl.Tracks;
                             }
                         }
                         // this will come into effect if the master playlist wasn't found -- which it should always be -- but just checking...
-                        if ((matrix == null) && (srcObject.Playlists.Count > 0)) { matrix = srcObject.Playlists[1].Tracks; }
+                        if ((libraryTracks == null) && (srcObject.Playlists.Count > 0)) { libraryTracks = srcObject.Playlists[1].Tracks; }
                         // A source without any playlists has no track collection to resolve IDs
                         // against, so pass 2 moves on to the next source.
-                        if (matrix == null) continue;
+                        if (libraryTracks == null) continue;
 
                         foreach (ActionItem act in actionsUpdatesToSource)
                         {
@@ -696,7 +696,7 @@ namespace SqlMyTunesiTunes
                                         iTunesLib.IITTrack track = null;
                                         // IDs unknown in this library are skipped, not treated as
                                         // errors.
-                                        try { track = matrix.get_ItemByPersistentID(high, low); }
+                                        try { track = libraryTracks.get_ItemByPersistentID(high, low); }
                                         catch { }
                                         if (track == null) continue;
 
@@ -747,7 +747,7 @@ namespace SqlMyTunesiTunes
                                                     if (dc == fileIDCol) continue;
 
                                                     object o = dr[dc];
-                                                    FieldItem temp = null;
+                                                    FieldItem field = null;
                                                     // Column names are matched to field names without
                                                     // case. Columns that do not match a field are
                                                     // ignored.
@@ -755,11 +755,11 @@ namespace SqlMyTunesiTunes
                                                     {
                                                         if (dc.ColumnName.Equals(s, StringComparison.CurrentCultureIgnoreCase))
                                                         {
-                                                            temp = fieldItems[s];
+                                                            field = fieldItems[s];
                                                             break;
                                                         }
                                                     }
-                                                    if (temp == null) continue;
+                                                    if (field == null) continue;
 
                                                     #region Handle DBNulls
                                                     // A NULL becomes an empty string or App.NULLDATE for
@@ -768,7 +768,7 @@ namespace SqlMyTunesiTunes
                                                     // error.
                                                     if (o is DBNull)
                                                     {
-                                                        switch (temp.Type)
+                                                        switch (field.Type)
                                                         {
                                                             case FieldTypeEnum.VarChar:
                                                                 o = string.Empty;
@@ -793,13 +793,13 @@ namespace SqlMyTunesiTunes
                                                         // names the file as it was. A Location update moves
                                                         // the file.
                                                         string previousLocation = track2.Location;
-                                                        switch (temp.Field)
+                                                        switch (field.Field)
                                                         {
                                                             case FieldEnum.Album:
                                                                 if (o is string) track2.Album = (string)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -807,7 +807,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is string) track2.AlbumArtist = (string)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -815,7 +815,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is int) track2.AlbumRating = (int)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -823,7 +823,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is string) track2.Artist = (string)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -842,18 +842,18 @@ namespace SqlMyTunesiTunes
                                                                         // queued as "D:\\m\\cover.jpg". The move waits until
                                                                         // the table is done, so the file is not moved while
                                                                         // AddArtworkFromFile may still use it.
-                                                                        int extensionNew = newArtworkPath.LastIndexOf('\\');
-                                                                        int extensionPrev = currentLocation.LastIndexOf('\\');
-                                                                        if ((extensionNew < 0) || (extensionPrev < 0)) continue;
-                                                                        string extension = newArtworkPath.Substring(extensionNew);
-                                                                        string oldArtworkPath = newArtworkPath.Substring(0, extensionNew) + extension;
-                                                                        string newArtworkPath2 = currentLocation.Substring(0, extensionPrev) + extension;
-                                                                        moveArtworkDictionary[oldArtworkPath] = newArtworkPath2;
+                                                                        int artworkFolderEnd = newArtworkPath.LastIndexOf('\\');
+                                                                        int trackFolderEnd = currentLocation.LastIndexOf('\\');
+                                                                        if ((artworkFolderEnd < 0) || (trackFolderEnd < 0)) continue;
+                                                                        string artworkFileName = newArtworkPath.Substring(artworkFolderEnd);
+                                                                        string oldArtworkPath = newArtworkPath.Substring(0, artworkFolderEnd) + artworkFileName;
+                                                                        string artworkTrackPath = currentLocation.Substring(0, trackFolderEnd) + artworkFileName;
+                                                                        moveArtworkDictionary[oldArtworkPath] = artworkTrackPath;
                                                                     }
                                                                 }
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -861,7 +861,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is int) track2.BookmarkTime = (int)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -869,7 +869,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is int) track2.BPM = (int)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -877,7 +877,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is string) track2.Category = (string)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -885,7 +885,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is string) track2.Comment = (string)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -893,7 +893,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is bool) track2.Compilation = (bool)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -901,7 +901,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is string) track2.Composer = (string)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -909,7 +909,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is string) track2.Description = (string)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -917,7 +917,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is int) track2.DiscCount = (int)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -925,7 +925,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is int) track2.DiscNumber = (int)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -933,7 +933,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is bool) track2.Enabled = (bool)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -941,7 +941,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is string) track2.EpisodeID = (string)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -949,7 +949,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is int) track2.EpisodeNumber = (int)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -957,7 +957,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is string) track2.EQ = (string)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -965,7 +965,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is bool) track2.ExcludeFromShuffle = (bool)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -973,7 +973,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is int) track2.Finish = (int)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -981,7 +981,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is string) track2.Genre = (string)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -989,7 +989,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is string) track2.Grouping = (string)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1020,7 +1020,7 @@ namespace SqlMyTunesiTunes
                                                                 }
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1028,7 +1028,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is string) track2.LongDescription = (string)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1036,7 +1036,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is string) track2.Lyrics = (string)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1044,7 +1044,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is string) track2.Name = (string)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1052,7 +1052,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is bool) track2.PartOfGaplessAlbum = (bool)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1060,7 +1060,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is int) track2.PlayedCount = (int)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1075,7 +1075,7 @@ namespace SqlMyTunesiTunes
                                                                 }
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1083,7 +1083,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is int) track2.Rating = (int)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1091,7 +1091,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is bool) track2.RememberBookmark = (bool)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1099,7 +1099,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is int) track2.SeasonNumber = (int)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1107,7 +1107,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is string) track2.Show = (string)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1115,7 +1115,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is int) track2.SkippedCount = (int)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1128,7 +1128,7 @@ namespace SqlMyTunesiTunes
                                                                 }
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1136,7 +1136,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is string) track2.SortAlbum = (string)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1144,7 +1144,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is string) track2.SortAlbumArtist = (string)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1152,7 +1152,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is string) track2.SortArtist = (string)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1160,7 +1160,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is string) track2.SortComposer = (string)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1168,7 +1168,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is string) track2.SortName = (string)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1176,7 +1176,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is string) track2.SortShow = (string)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1184,7 +1184,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is int) track2.Start = (int)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1192,7 +1192,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is int) track2.TrackCount = (int)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1200,7 +1200,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is int) track2.TrackNumber = (int)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1208,7 +1208,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is bool) track2.Unplayed = (bool)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1220,7 +1220,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is string) track2.VideoKind = (ITVideoKind)Enum.Parse(typeof(ITVideoKind), "ITVideoKind" + (string)o);
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1228,7 +1228,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is int) track2.VolumeAdjustment = (int)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1236,7 +1236,7 @@ namespace SqlMyTunesiTunes
                                                                 if (o is int) track2.Year = (int)o;
                                                                 else 
                                                                 { 
-                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", temp.Type, o.GetType()), temp.Field.ToString(), o.ToString());
+                                                                    Logger.WriteSetError(string.Format("Field type should be {0}, return object was of type {1}", field.Type, o.GetType()), field.Field.ToString(), o.ToString());
                                                                     continue; 
                                                                 }
                                                                 break;
@@ -1265,7 +1265,7 @@ namespace SqlMyTunesiTunes
                                                     }
                                                     catch (Exception exe) 
                                                     { 
-                                                        Logger.WriteSetError(exe.Message, temp.Field.ToString(), o.ToString());
+                                                        Logger.WriteSetError(exe.Message, field.Field.ToString(), o.ToString());
                                                     }
                                                 }
                                             }
@@ -1531,7 +1531,7 @@ namespace SqlMyTunesiTunes
                                                             {
                                                                 int high, low;
                                                                 GetTwoIntsFromLong(trackToAddID, out high, out low);
-                                                                iTunesLib.IITTrack trackToAdd = matrix.get_ItemByPersistentID(high, low);
+                                                                iTunesLib.IITTrack trackToAdd = libraryTracks.get_ItemByPersistentID(high, low);
                                                                 if (trackToAdd == null) continue;
                                                                 object o = trackToAdd;
                                                                 iTunesPlaylist.AddTrack(ref o);
@@ -1714,10 +1714,10 @@ namespace SqlMyTunesiTunes
             Dictionary<long, iTunesLib.IITPlaylist> iTunesPlaylists = new Dictionary<long, iTunesLib.IITPlaylist>();
             foreach (iTunesLib.IITPlaylist playlist in src.Playlists)
             {
-                object pO = playlist;
+                object playlistObject = playlist;
                 int intHigh;
                 int intLow;
-                iTunes.GetITObjectPersistentIDs(ref pO, out intHigh, out intLow);
+                iTunes.GetITObjectPersistentIDs(ref playlistObject, out intHigh, out intLow);
                 long id = GetLongFromTwoInts(intHigh, intLow);
                 iTunesPlaylists.Add(id, playlist);
             }
@@ -1843,7 +1843,7 @@ namespace SqlMyTunesiTunes
             if (newLocation.Equals(oldLocation, StringComparison.CurrentCultureIgnoreCase)) return false;
 
             // The numbering is placed before the last '.'. This is also true when that dot belongs
-            // to a folder name, so a file without an extension can get a suffix inside the folder
+            // to a folder name, so a file without an artworkFileName can get a suffix inside the folder
             // part.
             int index = newLocation.LastIndexOf('.');
             if (index < 0) return false;

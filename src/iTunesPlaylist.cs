@@ -23,14 +23,14 @@ namespace SqlMyTunesiTunes
 				// is split on single backslashes. The parts are then rejoined with \v as the level
 				// separator. For example, A\B\\C becomes A, \v, B\C.
 				this.Path = this.Path.Replace(@"\\", "\v");
-				string[] x = this.Path.Split('\\');
+				string[] parts = this.Path.Split('\\');
 				this.Path = string.Empty;
-				foreach(string x2 in x)
+				foreach(string part in parts)
 				{
 					if(this.Path == string.Empty)
-						this.Path = x2.Replace('\v', '\\');
+						this.Path = part.Replace('\v', '\\');
 					else
-						this.Path += '\v' + x2.Replace('\v', '\\');
+						this.Path += '\v' + part.Replace('\v', '\\');
 				}
 			}
 			catch
