@@ -11,7 +11,7 @@ using Xunit;
 
 namespace SqlMyTunesiTunes.Tests
 {
-    /// <summary>One test a job, through the program's own parts as the main window joins them.</summary>
+    /// <summary>One test for each task the program offers, through its own parts as the main window joins them.</summary>
     [Collection("SQL")]
     public class JobTests
     {

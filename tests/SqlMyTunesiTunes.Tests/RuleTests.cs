@@ -8,7 +8,7 @@ using Xunit;
 
 namespace SqlMyTunesiTunes.Tests
 {
-    /// <summary>The rules, branches and error paths that the jobs rest on.</summary>
+    /// <summary>The rules, branches and error paths that those tasks rest on.</summary>
     [Collection("SQL")]
     public class RuleTests
     {
